@@ -1,0 +1,15 @@
+namespace Assets.Code.Screens
+{
+    using com.beltelor.TLPLib.Functional;
+    using UnityEngine.UI;
+
+    /// <summary>
+    /// Kept out of screen history, so Back skips it.
+    /// </summary>
+    public class LoadingScreen : Screen
+    {
+        public RawImage image;
+
+        public override bool recordInHistory => false;
+    }
+}

@@ -1,0 +1,26 @@
+using Assets.Code.Screens;
+using UnityEngine;
+
+namespace Assets.Code.Utils {
+  public class ForceOnTriggerLayer : MonoBehaviour {
+    public LayerMask layerMask;
+    private float lastTrigger = float.MinValue;
+    public float cooldown = 1;
+    public Vector2 force = new Vector2(0, 10);
+    public float torque = 0;
+
+    void OnTriggerEnter2D(Collider2D collision) {
+      if (Time.time - lastTrigger < cooldown) return;
+      var layer = collision.gameObject.layer;
+      // Bit test on the layer mask; layer 9 passes only if mask bit 1<<9 is set.
+      if (((1 << layer) & layerMask) != 0 ) {
+        if (layer == 9 || layer == 8) PlayScreen.instance.gotForce();
+
+        lastTrigger = Time.time;
+        // A collider with no attached Rigidbody2D throws here.
+        collision.attachedRigidbody.AddForce(force, ForceMode2D.Impulse);
+        if(torque != 0) collision.attachedRigidbody.AddTorque(torque, ForceMode2D.Impulse);
+      }
+    }
+  }
+}

@@ -1,18 +1,18 @@
 namespace Assets.Code
 {
     using System;
-    using com.beltelor.TLPGame.Offerwalls;
-    using com.beltelor.TLPLib.Collection;
-    using com.beltelor.TLPLib.Components;
-    using com.beltelor.TLPLib.Data;
-    using com.beltelor.TLPLib.Functional;
-    using com.beltelor.TLPLib.Reactive;
-    using com.beltelor.TLPLib.Unity;
+    using com.tinylabproductions.TLPGame.Offerwalls;
+    using com.tinylabproductions.TLPLib.Collection;
+    using com.tinylabproductions.TLPLib.Components;
+    using com.tinylabproductions.TLPLib.Data;
+    using com.tinylabproductions.TLPLib.Functional;
+    using com.tinylabproductions.TLPLib.Reactive;
+    using com.tinylabproductions.TLPLib.Unity;
     using UnityEngine;
     using UnityEngine.UI;
     using UnityF = UnityEngine.Object;
-    using static com.beltelor.TLPLib.Functional.F;
-    using static com.beltelor.TLPGame.TLPGame;
+    using static com.tinylabproductions.TLPLib.Functional.F;
+    using static com.tinylabproductions.TLPGame.TLPGame;
 
     /// <summary>
     /// Shows the offerwall entry only while a loaded offerwall reports it is ready; the image's

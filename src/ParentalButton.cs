@@ -1,7 +1,7 @@
 namespace Assets.Code
 {
     using System;
-    using com.beltelor.TLPLib.Components;
+    using com.tinylabproductions.TLPLib.Components;
     using UnityEngine;
     using UnityEngine.UI;
 
@@ -14,7 +14,7 @@ namespace Assets.Code
 
         private int number;
 
-        public com.beltelor.TLPLib.Reactive.IObservable<int> onClick;
+        public com.tinylabproductions.TLPLib.Reactive.IObservable<int> onClick;
 
         /// <summary>
         /// The mapped value is read at click time, so a later init changes what existing

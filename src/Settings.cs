@@ -1,5 +1,5 @@
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Reactive;
+using com.tinylabproductions.TLPLib.Data;
+using com.tinylabproductions.TLPLib.Reactive;
 
 namespace Assets.Code
 {

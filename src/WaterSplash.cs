@@ -2,7 +2,7 @@ namespace Assets.Code
 {
     using System;
     using Assets.Code.Utils;
-    using com.beltelor.TLPLib.Concurrent;
+    using com.tinylabproductions.TLPLib.Concurrent;
     using Smooth.Dispose;
     using UnityEngine;
 
@@ -52,7 +52,7 @@ namespace Assets.Code
 			} else if(type == 3) {
 				go = pools[2].BorrowDisposable();
 			} else {
-				com.beltelor.TLPLib.Logger.Log.warn("WaterSplash particle not found");
+				com.tinylabproductions.TLPLib.Logger.Log.warn("WaterSplash particle not found");
 				return;
 			}
 			    

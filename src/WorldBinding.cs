@@ -1,4 +1,4 @@
-using com.beltelor.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Extensions;
 using UnityEngine;
 
 namespace Assets.Code

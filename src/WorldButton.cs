@@ -2,19 +2,19 @@ namespace Assets.Code
 {
     using Screens;
     using Smooth.Dispose;
-    using com.beltelor.TLPLib.Components;
-    using com.beltelor.TLPLib.Data;
-    using com.beltelor.TLPLib.Extensions;
-    using com.beltelor.TLPLib.Functional;
-    using com.beltelor.TLPLib.Logger;
-    using com.beltelor.TLPLib.Reactive;
-    using com.beltelor.TLPLib.Unity;
+    using com.tinylabproductions.TLPLib.Components;
+    using com.tinylabproductions.TLPLib.Data;
+    using com.tinylabproductions.TLPLib.Extensions;
+    using com.tinylabproductions.TLPLib.Functional;
+    using com.tinylabproductions.TLPLib.Logger;
+    using com.tinylabproductions.TLPLib.Reactive;
+    using com.tinylabproductions.TLPLib.Unity;
     using UnityEngine;
     using UnityEngine.UI;
     using UnityF = UnityEngine.Object;
     using DG.Tweening;
     using Models;
-    using static com.beltelor.TLPLib.Functional.F;
+    using static com.tinylabproductions.TLPLib.Functional.F;
 
     /// <summary>
     /// World tile on the world selection screen; locked tiles play a looping car drive-by under a

@@ -2,10 +2,10 @@ namespace Assets.Code.Screens
 {
     using System.Collections.Generic;
     using Models;
-    using com.beltelor.TLPLib.Components;
-    using com.beltelor.TLPLib.Functional;
-    using com.beltelor.TLPLib.Reactive;
-    using com.beltelor.TLPLib.Unity;
+    using com.tinylabproductions.TLPLib.Components;
+    using com.tinylabproductions.TLPLib.Functional;
+    using com.tinylabproductions.TLPLib.Reactive;
+    using com.tinylabproductions.TLPLib.Unity;
     using UnityEngine;
 
     /// <summary>

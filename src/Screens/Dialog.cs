@@ -1,14 +1,13 @@
-using System;
 using DG.Tweening;
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.tinylabproductions.TLPLib.Components;
+using com.tinylabproductions.TLPLib.Concurrent;
+using com.tinylabproductions.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Reactive;
 using UnityEngine.UI;
 using UnityEngine;
-using static com.beltelor.TLPLib.Extensions.GameObjectExts;
-using static com.beltelor.TLPLib.Extensions.ComponentExts;
+using static com.tinylabproductions.TLPLib.Extensions.GameObjectExts;
+using static com.tinylabproductions.TLPLib.Extensions.ComponentExts;
 using Assets.Code.Utils;
 
 namespace Assets.Code.Screens
@@ -25,7 +24,7 @@ namespace Assets.Code.Screens
         public Color greenColor, orangeColor;
         public float animationDuration = 0.4f;
         public InputField input;
-        [NonSerialized] public bool useAnimation = false;
+        [System.NonSerialized] public bool useAnimation = false;
 
         private static Transform defaultParent;
         private static GameObjectPool<Dialog> pool;

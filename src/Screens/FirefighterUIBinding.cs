@@ -1,5 +1,5 @@
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Reactive;
+using com.tinylabproductions.TLPLib.Components;
+using com.tinylabproductions.TLPLib.Reactive;
 using UnityEngine;
 
 namespace Assets.Code.Screens

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using Assets.Code.Models;
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.tinylabproductions.TLPLib.Components;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Reactive;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,6 @@
 namespace Assets.Code.Screens
 {
-    using com.beltelor.TLPLib.Functional;
+    using com.tinylabproductions.TLPLib.Functional;
     using UnityEngine.UI;
 
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using com.tinylabproductions.TLPLib.Logger;
 using UnityEngine;
-using static System.Math;
 
 namespace Assets.Code.Utils {
   public class HillGeneratorBase : MonoBehaviour {

@@ -113,6 +113,7 @@ namespace Tests {
       Assert.DoesNotContain("[billing]", capture(() => answer(false)));
       Assert.IsType<NoAdsScreen>(active);
       Assert.Equal("Wrong answer", find<Dialog>().text.text);
+      Assert.Null(Dialog.currentDialog);
       tap("Remove ads");
       Assert.Contains("[billing] no_ads", capture(() => answer(true)));
       Assert.IsType<NoAdsScreen>(active);
@@ -279,7 +280,7 @@ namespace Tests {
       Assert.False(new WorldModel(b[1]).purchaseInfo.isDefined);
     }
 
-    // Dialog rules: back closes only a tracked (not separate) dialog; a pooled dialog is reused with its input cleared and old handlers gone.
+    // Dialog rules: back closes only a tracked (not separate) dialog, once while it slides out; a pooled dialog is reused with its input cleared and old handlers gone.
     [Fact]
     public void DialogBackAndReuse() {
       Game.start("Main");
@@ -289,10 +290,12 @@ namespace Tests {
       var clicks = 0;
       d.onButton1.subscribe(_ => clicks++);
       Assert.True(Dialog.handleBack());
+      Dialog.handleBack();
       Host.run(0.5f);
       Assert.False(d.gameObject.activeSelf);
       var e = Dialog.create("Saved", "OK", instantiateSeparatly: true);
       Assert.Same(d, e);
+      Assert.NotSame(e, Dialog.create("Busy", instantiateSeparatly: true));
       Assert.Equal("", e.input.text);
       Assert.False(Dialog.handleBack());
       Assert.True(e.gameObject.activeSelf && !e.overlay.activeSelf);

@@ -25,6 +25,7 @@ namespace Assets.Code.Screens
         public float animationDuration = 0.4f;
         public InputField input;
         [System.NonSerialized] public bool useAnimation = false;
+        private bool closing;
 
         private static Transform defaultParent;
         private static GameObjectPool<Dialog> pool;
@@ -54,7 +55,7 @@ namespace Assets.Code.Screens
         public static Dialog createShortInfo(string text, float height = 200) {
             // A one-button info box with no overlay or animation, which is not tracked as
             // currentDialog.
-            return create(text, "Close", ButtonColor.ORANGE, null, ButtonColor.GREEN, false, false, false, 600, height);
+            return create(text, "Close", ButtonColor.ORANGE, null, ButtonColor.GREEN, false, true, false, 600, height);
         }
 
     	public static Dialog create(
@@ -91,6 +92,7 @@ namespace Assets.Code.Screens
             go.onClose.subscribe(_ => go.close());
 
     		go.useAnimation = !instantiateSeparatly;
+            go.closing = false;
             
             if (!instantiateSeparatly) currentDialog = go;
             go.show();
@@ -140,6 +142,9 @@ namespace Assets.Code.Screens
         }
 
         public void close() {
+            // A second Back or tap during the slide-out must not release the dialog twice.
+            if (closing) return;
+            closing = true;
             overlay.gameObject.SetActive(false);
     		
     		if(useAnimation) {

@@ -14,7 +14,7 @@ namespace Assets.Code.Utils {
       // The caller's list is reused and overwritten.
       points.Clear();
       var distance = endX - startX;
-      var steps = (int) (distance / spacing);
+      var steps = Math.Max(1, (int) (distance / spacing));
       if (steps > MAX_STEPS) {
         Log.info("generateSegment: too many steps " + steps);
         steps = MAX_STEPS;
@@ -23,8 +23,6 @@ namespace Assets.Code.Utils {
       // Adds one point before startX and one after endX so adjacent segments overlap and leave no
       // seam.
       for (var i = -1; i <= steps + 1; i++) {
-        // A distance shorter than spacing gives zero steps and divides by zero, yielding NaN or
-        // infinite x.
         var x = startX + distance / steps * i;
         points.Add(new Vector2((float) x, (float) hillFunction(x / scale.x) * scale.y));
       }

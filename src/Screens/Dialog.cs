@@ -145,7 +145,7 @@ namespace Assets.Code.Screens
             // A second Back or tap during the slide-out must not release the dialog twice.
             if (closing) return;
             closing = true;
-            overlay.gameObject.SetActive(false);
+            overlay.SetActive(false);
     		
     		if(useAnimation) {
                 // Returns to the pool only after the slide-out ends.

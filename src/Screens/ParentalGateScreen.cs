@@ -68,14 +68,12 @@ namespace Assets.Code.Screens
         }
 
         void randomQuestion() {
-            string text = "";
             // The integer Random.Range excludes its upper bound, so num1 is 5..9 and the answer is
             // 25..45.
             var num1 = Random.Range(5, 10);
             var num2 = 5;
             answer = num1 * num2;
-            text += num1 + " x " + num2 + " = ?";
-            questionText.text = text;
+            questionText.text = num1 + " x " + num2 + " = ?";
 
             int answerIndex = Random.Range(0, buttons.Count);
             for (int i = 0; i < buttons.Count; i++) {

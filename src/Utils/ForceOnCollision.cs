@@ -14,7 +14,7 @@ namespace Assets.Code.Utils {
       if (Time.time - lastTrigger < cooldown) return;
 
       // Returns when the other collider has no Rigidbody2D.
-      if (!(bool)collision.rigidbody) return;
+      if (!collision.rigidbody) return;
       var body = collision.rigidbody;
 
       var go = collision.gameObject;
@@ -30,7 +30,7 @@ namespace Assets.Code.Utils {
         isTrigger = true;
       }
 
-      if (!(bool)body) return;
+      if (!body) return;
       // Non-short-circuit OR; with onlyCar off, any rigidbody is pushed, otherwise only the car.
       if (!onlyCar | isTrigger) {
         if (isTrigger) PlayScreen.instance.gotForce();

@@ -20,7 +20,7 @@ namespace Assets.Code.Utils {
 
         // The cooldown starts even when there is no rigidbody and nothing is pushed.
         lastTrigger = Time.time;
-        if (!(bool)collision.attachedRigidbody) return;
+        if (!collision.attachedRigidbody) return;
         collision.attachedRigidbody.AddForce(force, ForceMode2D.Impulse);
         if(torque != 0) collision.attachedRigidbody.AddTorque(torque, ForceMode2D.Impulse);
       }

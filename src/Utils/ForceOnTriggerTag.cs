@@ -17,7 +17,7 @@ namespace Assets.Code.Utils {
         if (layer == 9 || layer == 8) PlayScreen.instance.gotForce();
 
         lastTrigger = Time.time;
-        if (!(bool)collision.attachedRigidbody) return;
+        if (!collision.attachedRigidbody) return;
         collision.attachedRigidbody.AddForce(force, ForceMode2D.Impulse);
         if(torque != 0) collision.attachedRigidbody.AddTorque(torque, ForceMode2D.Impulse);
       }

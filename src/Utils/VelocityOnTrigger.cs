@@ -17,7 +17,7 @@ namespace Assets.Code.Utils {
         if (isCarBody || collision.gameObject.layer == 8) PlayScreen.instance.gotForce();
 
         lastTrigger = Time.time;
-        if (!(bool)collision.attachedRigidbody) return;
+        if (!collision.attachedRigidbody) return;
         // Replaces the body's velocity instead of adding to it, so the result does not depend on
         // prior speed.
         collision.attachedRigidbody.velocity = velocity;

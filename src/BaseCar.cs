@@ -39,11 +39,11 @@ namespace Assets.Code {
       var rigidbodies =
         gameObject.GetComponentsInChildren<Rigidbody2D>()
         .Where(rb => !rb.isKinematic);
-      var rgObsObs = rigidbodies.Select(
+      var triggerEnters = rigidbodies.Select(
         b => b.gameObject.AddComponent<TriggerEnter2D>().triggerEnter
       ).ToArray();
       // joinObs reads observables[0], so this throws when the car has no non-kinematic rigidbody.
-      var triggerObs = joinObs(rgObsObs);
+      var triggerObs = joinObs(triggerEnters);
       // Deactivated coins are filtered out so a coin that was already collected is not counted
       // again.
       coinTrigger = triggerObs.filter(c => c.gameObject.activeSelf && c.CompareTag("coin"));

@@ -23,7 +23,7 @@ namespace Assets.Code {
     [SerializeField] bool smoothMaxSpeed = false;
     [SerializeField] float smoothMaxSpeedWindow = 5f;
 
-    /// <see cref="WheelCollider2DCollisionForce"/>
+    /// <see cref="MotorcycleCollision2DForce"/>
     [NonSerialized]
     public Subject<float> collisionForcesWithTerrain = new Subject<float>();
 
@@ -71,7 +71,7 @@ namespace Assets.Code {
       var angularVelocity = body.angularVelocity;
 
       // Read before the max-speed clamp, so braking depends only on the released input.
-      var doBreaking = !accelerate && brakeWhenReleased;
+      var doBraking = !accelerate && brakeWhenReleased;
 
       if (body.velocity.x > 0 && speed > maxSpeed) accelerate = false;
 
@@ -109,7 +109,7 @@ namespace Assets.Code {
       var tryMoveMotorcycle = accelerate;
       // Braking holds the motor at speed 0 with brakeWheelForce torque, so the motor stays
       // enabled.
-      if (doBreaking) {
+      if (doBraking) {
         wSpeed = 0;
         wForce = brakeWheelForce;
         tryMoveMotorcycle = true;
@@ -125,7 +125,7 @@ namespace Assets.Code {
           var move = tryMoveMotorcycle;
           // The motor is switched off once the joint is already turning faster forward than the
           // target speed, so it does not hold the wheel back.
-          if (!doBreaking && disableMotorOnHighSpeed && wj.jointSpeed < wSpeed) {
+          if (!doBraking && disableMotorOnHighSpeed && wj.jointSpeed < wSpeed) {
             move = false;
           }
           wj.useMotor = move;
@@ -138,7 +138,7 @@ namespace Assets.Code {
           motor.maxMotorTorque = wForce;
           wj.motor = motor;
           var move = tryMoveMotorcycle;
-          if (!doBreaking && disableMotorOnHighSpeed && wj.jointSpeed > -wSpeed) {
+          if (!doBraking && disableMotorOnHighSpeed && wj.jointSpeed > -wSpeed) {
             move = false;
           }
           wj.useMotor = move;

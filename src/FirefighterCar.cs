@@ -15,7 +15,7 @@ namespace Assets.Code {
     public GameObject[] monkeys;
     public Vector3 mokeySpawnOffset;
     public float monkeySpawnDelay = 1f;
-    float lasmSpawnTime = -1;
+    float lastSpawnTime = -1;
 
     Firefighters.FirefighterCannon cannon;
     Image monkeyImage;
@@ -39,8 +39,8 @@ namespace Assets.Code {
         // Spawning needs an active cannon target and at least monkeySpawnDelay since the last
         // spawn. The initial value -1 allows the first press right away.
         if (!cannon.activeTarget) return;
-        if (Time.time < lasmSpawnTime + monkeySpawnDelay) return;
-        lasmSpawnTime = Time.time;
+        if (Time.time < lastSpawnTime + monkeySpawnDelay) return;
+        lastSpawnTime = Time.time;
         var spawnPos = body.transform.position + mokeySpawnOffset;
         UnityEngine.Object.Instantiate(monkeys.random().get, spawnPos, Quaternion.identity);
       });

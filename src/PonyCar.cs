@@ -91,10 +91,10 @@ namespace Assets.Code {
 
       base.init(realPlayer);
     }
-    static void leaveOne(System.Collections.Generic.List<Slot> accessories) {
+    static void leaveOne(List<Slot> slots) {
       // Clears every slot except the last in the list.
-      for (int i = 0; i < accessories.Count - 1; i++) {
-        accessories[i].Attachment = null;
+      for (int i = 0; i < slots.Count - 1; i++) {
+        slots[i].Attachment = null;
       }
     }
   }

@@ -15,7 +15,7 @@ namespace Assets.Code
         /// <summary>
         /// Without a custom colour the outline is the button colour at 30% brightness.
         /// </summary>
-        public Color levelButtonOulineColor => useCustomOutlineColor ?
+        public Color levelButtonOutlineColor => useCustomOutlineColor ?
             customOutlineColor : levelButtonColor.modifyBrightness(f => f * 0.3f);
         /// <summary>
         /// Lock and level-button text colours fall back to the plain button colour unless their

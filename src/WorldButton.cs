@@ -138,7 +138,7 @@ namespace Assets.Code
 		private void tickTimer() {
 			// Whole seconds left until the temporary unlock ends, rounded up.
 			int seconds = Mathf.CeilToInt((float) world.tempUnlockTime - Time.time);
-			int sc = seconds % 60;
+			int secs = seconds % 60;
 
 			seconds /= 60;
 			int min = seconds % 60;
@@ -157,7 +157,7 @@ namespace Assets.Code
 			} else if(hrs > 0) {
 				result = hrs + " h";
 			} else {
-				result = $"{min}:{sc:D2}";
+				result = $"{min}:{secs:D2}";
 			}
 			timeText.text = result;
 		}

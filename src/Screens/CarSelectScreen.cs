@@ -75,9 +75,9 @@ namespace Assets.Code.Screens
             for (var i = 0; i < buttons.Count; i++) {
                 var index = startIndex + i;
                 // Slots past the last car on the final page are hidden.
-                var isLevel = index < itemCount;
-                buttons[i].gameObject.SetActive(isLevel);
-                if (isLevel) {
+                var hasCar = index < itemCount;
+                buttons[i].gameObject.SetActive(hasCar);
+                if (hasCar) {
                     buttons[i].setCar(cars[index]);
                 }
             }

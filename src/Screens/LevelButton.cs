@@ -22,7 +22,7 @@ namespace Assets.Code.Screens {
       image.sprite = binding.levelButtonImage;
       image.color = binding.levelButtonColor;
       label.color = binding.LBTextColor;
-      F.opt(label.GetComponent<Shadow>()).each(s => s.effectColor = binding.levelButtonOulineColor);
+      F.opt(label.GetComponent<Shadow>()).each(s => s.effectColor = binding.levelButtonOutlineColor);
       lockImage.sprite = binding.lockIconLevelSelect ? binding.lockIconLevelSelect : binding.lockIcon;
       lockImage.color = binding.lockColor;
       lockImage.gameObject.SetActive(!world.canPlayLevel(level));

@@ -36,8 +36,8 @@ namespace Assets.Code.Utils {
     }
 
     void putCoin(Vector2 pos) {
-      var gameObject = Instantiate(coinPrefab);
-      gameObject.transform.position = pos;
+      var coin = Instantiate(coinPrefab);
+      coin.transform.position = pos;
     }
   }
 }

@@ -53,8 +53,8 @@ namespace Assets.Code.Utils {
     }
 
     void putCoin(Vector2 pos) {
-      var gameObject = Instantiate(coinPrefab);
-      gameObject.transform.position = pos;
+      var coin = Instantiate(coinPrefab);
+      coin.transform.position = pos;
     }
 
     public double hillFunction(double x) {

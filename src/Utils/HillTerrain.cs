@@ -33,15 +33,15 @@ namespace Assets.Code.Utils {
       if (pos > lastGenerated - size / 2)  {
         generateTerrain(terrain1, lastGenerated);
         lastGenerated += size;
-        swapTerrans();
+        swapTerrains();
       } else if (pos < lastGenerated - size * 1.6666666f) {
         lastGenerated -= size;
         generateTerrain(terrain2, lastGenerated - size * 2);
-        swapTerrans();
+        swapTerrains();
       }
     }
 
-    void swapTerrans() {
+    void swapTerrains() {
       var tmp = terrain1;
       terrain1 = terrain2;
       terrain2 = tmp;
